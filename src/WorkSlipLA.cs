@@ -1,6 +1,5 @@
 using TorriLix.Data;
 using TorriLix.Repository.Context;
-using TorriLix.Repository.Interfaces;
 using TorriLix.Repository.ViewModels;
 using Microsoft.EntityFrameworkCore;
 
@@ -29,13 +28,11 @@ namespace TorriLix.Repository.Controllers
             if (id is not { } validId)
                 return createWorkSlip();
 
-            // First throws when no row matches, so the null-coalescing message here is never
-            // reached for a missing id; the caller gets the InvalidOperationException from First.
             var slip = _context.Slips
                 .Include(x => x.Tasks)
                 .Include(x => x.SlipCategories)
                 .Where(x => x.Id == id)
-                .First()
+                .FirstOrDefault()
                     ?? throw new NullReferenceException("Aucun WorkSlip retrouvé pour cet identifiant.");
 
             // Hours and both part lists are loaded with separate queries; the parts are sorted by
@@ -396,7 +393,7 @@ namespace TorriLix.Repository.Controllers
 
             foreach (var workTime in workTimes)
             {
-                var savedtime = workslip.WorkHours.FirstOrDefault(x => x.Id == workTime.Id);
+                var savedtime = workTime.Id == 0 ? null : workslip.WorkHours.FirstOrDefault(x => x.Id == workTime.Id);
                 if (savedtime is null)
                 {
                     workTime.EmployeId = employeId;

@@ -1,0 +1,7 @@
+using Microsoft.AspNetCore.Identity;
+
+namespace TorriLix.Data;
+
+public class ApplicationUser : IdentityUser
+{
+}

@@ -1,0 +1,5 @@
+namespace TorriLix.Data;
+
+public class HeadSlipPart : SlipPart
+{
+}

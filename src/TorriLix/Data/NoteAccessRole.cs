@@ -1,0 +1,7 @@
+namespace TorriLix.Data;
+
+public enum NoteAccessRole
+{
+    Employe,
+    Admin
+}

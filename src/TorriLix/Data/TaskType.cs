@@ -1,0 +1,8 @@
+namespace TorriLix.Data;
+
+public enum TaskType
+{
+    Normal,
+    Advanced,
+    Mecanique
+}
