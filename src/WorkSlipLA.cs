@@ -390,6 +390,7 @@ namespace TorriLix.Repository.Controllers
         {
             var workslip = _context.Slips.Find(workSlipId) 
                 ?? throw new NullReferenceException("Aucun bon de travail retrouvé pour cet identifiant.");
+            _context.Entry(workslip).Collection(x => x.WorkHours).Load();
 
             foreach (var workTime in workTimes)
             {

@@ -152,8 +152,7 @@ public class WorkSlipTests : DatabaseTest
         var entry = Slips(la => la.GetWorkTime(saved[0].Id));
         Assert.Equal((1, new TimeSpan(10, 30, 0)), (entry.EmployeId, entry.EndTime));
         entry.TotalHours = 3;
-        Slips(la => la.SaveWorkTimes(id, 1, [entry]));
-        Assert.Equal([3, 1], Slips(la => la.GetWorkSlip(id)).WorkHours.OrderBy(x => x.Id).Select(x => x.TotalHours));
+        Assert.Equal([3, 1], Slips(la => la.SaveWorkTimes(id, 1, [entry])).OrderBy(x => x.Id).Select(x => x.TotalHours));
 
         Assert.True(Slips(la => la.DeleteWorkTime(saved[1].Id)));
         Assert.Null(Slips(la => la.GetWorkTime(saved[1].Id)));
