@@ -27,7 +27,7 @@ namespace TorriLix.Repository.Controllers
             // and the embedded resource is never written to.
             using (var modifiedStream = new MemoryStream())
             {
-                var wb = new XLWorkbook(GetSlipTemplate(modifiedStream));
+                using var wb = new XLWorkbook(GetSlipTemplate(modifiedStream));
 
                 var tableWorksheet = wb.Worksheet(1);
                 var sumWorksheet = wb.Worksheet(2);
@@ -42,7 +42,6 @@ namespace TorriLix.Repository.Controllers
                 saveAs.Position = 0;
                 wb.SaveAs(saveAs);
 
-                wb.Dispose();
                 return true;
             }
         }
@@ -119,9 +118,9 @@ namespace TorriLix.Repository.Controllers
 
             // A template table starts with a blank data row; after appending, that row is first
             // and is removed only if every cell is still empty, so a filled first row is never
-            // deleted.
+            // deleted. With no part it stays, as a table may not be left without rows.
             var firstRowAdded = partTable.DataRange?.FirstRow();
-            if (firstRowAdded != null)
+            if (firstRowAdded != null && data.Any())
             {
                 if (firstRowAdded.Cells().All((c) => c.IsEmpty()))
                     firstRowAdded.Delete();
@@ -147,7 +146,7 @@ namespace TorriLix.Repository.Controllers
             partTable.AppendData(data);
 
             var firstRowAdded = partTable.DataRange?.FirstRow();
-            if (firstRowAdded != null)
+            if (firstRowAdded != null && data.Any())
             {
                 if (firstRowAdded.Cells().All((c) => c.IsEmpty()))
                     firstRowAdded.Delete();
@@ -182,7 +181,7 @@ namespace TorriLix.Repository.Controllers
 
             using (var modifiedStream = new MemoryStream())
             {
-                var wb = new XLWorkbook(GetRebuiltEngineTemplate(modifiedStream));
+                using var wb = new XLWorkbook(GetRebuiltEngineTemplate(modifiedStream));
 
                 var worksheet = wb.Worksheet(1);
 
@@ -193,7 +192,6 @@ namespace TorriLix.Repository.Controllers
                 saveAs.Position = 0;
                 wb.SaveAs(saveAs);
 
-                wb.Dispose();
                 return true;
             }
         }

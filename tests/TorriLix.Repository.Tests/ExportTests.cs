@@ -36,6 +36,7 @@ public class ExportTests : DatabaseTest
         slip.Tasks.Add(new WorkTask { Name = "Installer le moteur", Selected = true, TaskType = TaskType.Mecanique });
         slip.Tasks.Add(new WorkTask { Name = "Poser la pompe", TaskType = TaskType.Mecanique });
         slip.CylinderHeadParts[3].Quantity = 8;
+        slip.EngineParts.Clear();
         var id = Slips(la => la.SaveWorkSlip(slip).Id);
         Slips(la => la.SaveWorkTimes(id, 1, [new WorkTime { TotalHours = 2.5 }, new WorkTime { TotalHours = 1 }]));
 
@@ -49,6 +50,7 @@ public class ExportTests : DatabaseTest
         Assert.Equal(["Valves d'exhaust", "Stem seals", "Guides", "Valves d'intake", "Valve springs"],
             workbook.Worksheet(1).Table("HeadParts").DataRange.Rows().Select(r => r.Cell(1).GetString()));
         Assert.Equal("Installer le moteur. ", Text(workbook, "additional_work_textarea"));
+        Assert.Equal([""], workbook.Worksheet(2).Table("EngineParts").DataRange.Rows().Select(r => r.Cell(1).GetString()));
     }
 
     [Fact]
