@@ -120,7 +120,7 @@ namespace TorriLix.Repository.Controllers
             // and is removed only if every cell is still empty, so a filled first row is never
             // deleted. With no part it stays, as a table may not be left without rows.
             var firstRowAdded = partTable.DataRange?.FirstRow();
-            if (firstRowAdded != null && data.Any())
+            if (firstRowAdded != null && slip.CylinderHeadParts.Any())
             {
                 if (firstRowAdded.Cells().All((c) => c.IsEmpty()))
                     firstRowAdded.Delete();
@@ -146,7 +146,7 @@ namespace TorriLix.Repository.Controllers
             partTable.AppendData(data);
 
             var firstRowAdded = partTable.DataRange?.FirstRow();
-            if (firstRowAdded != null && data.Any())
+            if (firstRowAdded != null && slip.EngineParts.Any())
             {
                 if (firstRowAdded.Cells().All((c) => c.IsEmpty()))
                     firstRowAdded.Delete();
