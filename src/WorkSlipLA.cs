@@ -25,7 +25,7 @@ namespace TorriLix.Repository.Controllers
         {
             // A null id returns a fresh, unsaved slip with the default checklists instead of
             // querying.
-            if (id is not { } validId)
+            if (id == null)
                 return createWorkSlip();
 
             var slip = _context.Slips
@@ -196,8 +196,6 @@ namespace TorriLix.Repository.Controllers
                 // New slips are forced active regardless of the incoming value.
                 workSlip.CylinderHeadParts = workSlip.CylinderHeadParts.Where(x => !string.IsNullOrEmpty(x.Name)).ToList();
                 workSlip.EngineParts = workSlip.EngineParts.Where(x => !string.IsNullOrEmpty(x.Name)).ToList();
-                workSlip.SlipCategories = workSlip.SlipCategories;
-                workSlip.Tasks = workSlip.Tasks;
                 workSlip.Active = true;
 
                 var addedSlip = _context.Add(workSlip);
