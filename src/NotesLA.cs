@@ -17,8 +17,7 @@ namespace TorriLix.Repository.Controllers
         /// </summary>
         public IList<Note> GetNotes(NoteAccessRole accessRole)
         {
-            var notes = _context.Notes.Where(x => x.Active == true && x.AccessRole == accessRole).OrderBy(x=>x.DisplayIndex).ToList();
-            return notes;
+            return _context.Notes.Where(x => x.Active && x.AccessRole == accessRole).OrderBy(x=>x.DisplayIndex).ToList();
         }
 
         /// <summary>
@@ -35,9 +34,7 @@ namespace TorriLix.Repository.Controllers
                 return newNote;
             }
 
-            var note = _context.Notes.Find(id) ?? throw new NullReferenceException("Aucune note retrouvée pour cet identifiant.");
-
-            return note;
+            return _context.Notes.Find(id) ?? throw new NullReferenceException("Aucune note retrouvée pour cet identifiant.");
         }
 
         /// <summary>

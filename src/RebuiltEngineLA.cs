@@ -1,6 +1,5 @@
 using TorriLix.Data;
 using TorriLix.Repository.Context;
-using Microsoft.AspNetCore.Identity;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -107,7 +106,7 @@ new RebuiltEnginePart() { Name = "Peinture" }
                 dbEngine.WorkTime = engine.WorkTime;
                 _context.SaveChanges();
 
-                return dbEngine!;
+                return dbEngine;
             }
             else
             {
